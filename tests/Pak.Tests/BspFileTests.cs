@@ -10,7 +10,7 @@ namespace Pak.Tests {
             try {
                 string path = Path.Combine(folder, "a.bsp");
                 byte[] entities = Encoding.ASCII.GetBytes("{\n\"classname\" \"worldspawn\"\n}\n\0");
-                // One all-zero local record, which the pak parser reads and then drops.
+                // An all-zero record, which the pak parser reads and then drops.
                 byte[] pak = new byte[30];
                 MapWriter.Write(path, entities, pak);
 

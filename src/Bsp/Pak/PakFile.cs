@@ -5,7 +5,9 @@ namespace Pak.Bsp.Pak {
     public class PakFile {
         private readonly List<PakLocalFileHeader> headers = new List<PakLocalFileHeader>();
         public PakFile(BinaryReader binaryReader) {
-            while (binaryReader.BaseStream.Position != binaryReader.BaseStream.Length) headers.Add(new PakLocalFileHeader(binaryReader));
+            // Stops after the first record whose signature is not a local file header's, which
+            // starts the central directory.
+            while (binaryReader.BaseStream.Position != binaryReader.BaseStream.Length && (headers.Count == 0 || headers[headers.Count - 1].Signature == 67324752)) headers.Add(new PakLocalFileHeader(binaryReader));
             // The last parsed record is always dropped. An empty lump leaves Count at 0, and this
             // call then throws.
             headers.RemoveAt(headers.Count - 1);
@@ -70,6 +72,7 @@ namespace Pak.Bsp.Pak {
             private ushort versionNeededToExtract;
             public PakLocalFileHeader(BinaryReader binaryReader) {
                 signature = binaryReader.ReadUInt32();
+                if (signature != 67324752) return;
                 versionNeededToExtract = binaryReader.ReadUInt16();
                 flags = binaryReader.ReadUInt16();
                 compressionMethod = binaryReader.ReadUInt16();
@@ -95,6 +98,9 @@ namespace Pak.Bsp.Pak {
             }
             public string FileName {
                 get { return fileName; }
+            }
+            public uint Signature {
+                get { return signature; }
             }
             public override string ToString() {
                 return fileName;
