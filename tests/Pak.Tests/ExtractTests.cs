@@ -20,8 +20,9 @@ namespace Pak.Tests {
             MemoryStream stream = new MemoryStream();
             using (ZipArchive archive = new ZipArchive(stream, ZipArchiveMode.Create, true)) {
                 foreach (string name in names) {
+                    byte[] data = Contents(name);
                     using (Stream entry = archive.CreateEntry(name, CompressionLevel.NoCompression).Open()) {
-                        entry.Write(Contents(name), 0, Contents(name).Length);
+                        entry.Write(data, 0, data.Length);
                     }
                 }
             }
