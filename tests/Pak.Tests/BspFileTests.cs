@@ -6,8 +6,7 @@ namespace Pak.Tests {
     public class BspFileTests {
         [Fact]
         public void ReadsHeaderAndCopiesLumps() {
-            string folder = MapWriter.CreateTempFolder();
-            try {
+            MapWriter.InTempFolder(folder => {
                 string path = Path.Combine(folder, "a.bsp");
                 byte[] entities = Encoding.ASCII.GetBytes("{\n\"classname\" \"worldspawn\"\n}\n\0");
                 // An all-zero record, which the pak parser reads and then drops.
@@ -23,9 +22,7 @@ namespace Pak.Tests {
                 Assert.Equal(MapWriter.HeaderLength + entities.Length, pakLump.Offset);
                 Assert.Equal(pak.Length, pakLump.Length);
                 Assert.Equal(entities, bspFile.GetLumpStream(BspLumps.Entities).ToArray());
-            } finally {
-                Directory.Delete(folder, true);
-            }
+            });
         }
     }
 }

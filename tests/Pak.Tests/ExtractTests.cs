@@ -40,8 +40,7 @@ namespace Pak.Tests {
 
         [Fact]
         public void ProgramExtractsEveryMapNamed() {
-            string folder = MapWriter.CreateTempFolder();
-            try {
+            MapWriter.InTempFolder(folder => {
                 string first = Path.Combine(folder, "a.bsp");
                 string second = Path.Combine(folder, "b.bsp");
                 MapWriter.Write(first, new byte[0], Archive("materials/brick/wall.vmt", "models/props/crate.mdl"));
@@ -53,15 +52,12 @@ namespace Pak.Tests {
                 foreach (string name in new string[] { "materials/brick/wall.vmt", "models/props/crate.mdl", "sound/amb/wind.wav", "materials/brick/wall.vtf" }) {
                     Assert.Equal(Contents(name), File.ReadAllBytes(Path.Combine(output, name)));
                 }
-            } finally {
-                Directory.Delete(folder, true);
-            }
+            });
         }
 
         [Fact]
         public void ExtractWritesOnlyKnownExtensionsInsideTheCurrentFolder() {
-            string folder = MapWriter.CreateTempFolder();
-            try {
+            MapWriter.InTempFolder(folder => {
                 string map = Path.Combine(folder, "a.bsp");
                 string rooted = Path.Combine(folder, "rooted.mdl");
                 MapWriter.Write(map, new byte[0], Archive("models/x.mdl", "models/x.MDL", "readme.txt", "../x.mdl", "../work2/x.mdl", rooted));
@@ -77,9 +73,7 @@ namespace Pak.Tests {
                 Assert.False(File.Exists(Path.Combine(folder, "x.mdl")));
                 Assert.False(File.Exists(Path.Combine(folder, "work2", "x.mdl")));
                 Assert.False(File.Exists(rooted));
-            } finally {
-                Directory.Delete(folder, true);
-            }
+            });
         }
     }
 }

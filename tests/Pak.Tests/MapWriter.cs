@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Text;
 namespace Pak.Tests {
@@ -33,10 +34,17 @@ namespace Pak.Tests {
                 writer.Write(pak);
             }
         }
-        internal static string CreateTempFolder() {
+        /// <summary>
+        /// Runs a test with a new temp folder, and deletes the folder afterwards.
+        /// </summary>
+        internal static void InTempFolder(Action<string> test) {
             string folder = Path.Combine(Path.GetTempPath(), "pak-tests-" + Path.GetRandomFileName());
             Directory.CreateDirectory(folder);
-            return folder;
+            try {
+                test(folder);
+            } finally {
+                Directory.Delete(folder, true);
+            }
         }
     }
 }
