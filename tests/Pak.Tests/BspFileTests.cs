@@ -22,6 +22,11 @@ namespace Pak.Tests {
                 Assert.Equal(MapWriter.HeaderLength + entities.Length, pakLump.Offset);
                 Assert.Equal(pak.Length, pakLump.Length);
                 Assert.Equal(entities, bspFile.GetLumpStream(BspLumps.Entities).ToArray());
+
+                // A map with an empty pak lump loads too.
+                string empty = Path.Combine(folder, "b.bsp");
+                MapWriter.Write(empty, entities, new byte[0]);
+                Assert.Equal(entities, new BspFile(empty).GetLumpStream(BspLumps.Entities).ToArray());
             });
         }
     }

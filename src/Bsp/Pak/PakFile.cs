@@ -8,9 +8,9 @@ namespace Pak.Bsp.Pak {
             // Stops after the first record whose signature is not a local file header's, which
             // starts the central directory.
             while (binaryReader.BaseStream.Position != binaryReader.BaseStream.Length && (headers.Count == 0 || headers[headers.Count - 1].Signature == 67324752)) headers.Add(new PakLocalFileHeader(binaryReader));
-            // The last parsed record is always dropped. An empty lump leaves Count at 0, and this
-            // call then throws.
-            headers.RemoveAt(headers.Count - 1);
+            // The last parsed record is dropped. An empty lump parses no record, so nothing is
+            // dropped.
+            if (headers.Count != 0) headers.RemoveAt(headers.Count - 1);
         }
         public void Extract() {
             string path;
