@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -28,6 +29,17 @@ namespace Pak.Tests {
             }
             return stream.ToArray();
         }
+        /// <summary>
+        /// A one-entry archive from Archive, with an extra field added to the entry's local header;
+        /// the central directory's offset in the end record moves along with it.
+        /// </summary>
+        private static byte[] ArchiveWithExtraField(string name, byte[] extraField) {
+            List<byte> bytes = new List<byte>(Archive(name));
+            bytes[28] = (byte)extraField.Length;
+            bytes.InsertRange(30 + Encoding.UTF8.GetByteCount(name), extraField);
+            bytes[bytes.Count - 6] += (byte)extraField.Length;
+            return bytes.ToArray();
+        }
         private static void InFolder(string folder, Action action) {
             string previous = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(folder);
@@ -43,13 +55,16 @@ namespace Pak.Tests {
             MapWriter.InTempFolder(folder => {
                 string first = Path.Combine(folder, "a.bsp");
                 string second = Path.Combine(folder, "b.bsp");
+                string third = Path.Combine(folder, "c.bsp");
                 MapWriter.Write(first, new byte[0], Archive("materials/brick/wall.vmt", "models/props/crate.mdl"));
                 MapWriter.Write(second, new byte[0], Archive("sound/amb/wind.wav", "materials/brick/wall.vtf"));
+                // A timestamp extra field whose bytes C3 A9 would also decode as one UTF-8 character.
+                MapWriter.Write(third, new byte[0], ArchiveWithExtraField("models/props/crate.phy", new byte[] { 0x55, 0x54, 0x05, 0x00, 0x01, 0xC3, 0xA9, 0x80, 0x67 }));
                 string output = Directory.CreateDirectory(Path.Combine(folder, "out")).FullName;
 
-                InFolder(output, () => typeof(CPak).Assembly.EntryPoint.Invoke(null, new object[] { new string[] { first, second } }));
+                InFolder(output, () => typeof(CPak).Assembly.EntryPoint.Invoke(null, new object[] { new string[] { first, second, third } }));
 
-                foreach (string name in new string[] { "materials/brick/wall.vmt", "models/props/crate.mdl", "sound/amb/wind.wav", "materials/brick/wall.vtf" }) {
+                foreach (string name in new string[] { "materials/brick/wall.vmt", "models/props/crate.mdl", "sound/amb/wind.wav", "materials/brick/wall.vtf", "models/props/crate.phy" }) {
                     Assert.Equal(Contents(name), File.ReadAllBytes(Path.Combine(output, name)));
                 }
             });

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 namespace Pak.Bsp.Pak {
     public class PakFile {
         private readonly List<PakLocalFileHeader> headers = new List<PakLocalFileHeader>();
@@ -83,10 +84,10 @@ namespace Pak.Bsp.Pak {
                 uncompressedSize = binaryReader.ReadUInt32();
                 fileNameLength = binaryReader.ReadUInt16();
                 extraFieldLength = binaryReader.ReadUInt16();
-                // The name length counts bytes, but ReadChars counts characters in the reader's
-                // encoding; the two agree only for single-byte names.
-                fileName = new string(binaryReader.ReadChars(fileNameLength));
-                extraField = new string(binaryReader.ReadChars(extraFieldLength));
+                // Both lengths count bytes, so the bytes are read first and then decoded; the extra
+                // field is binary, and Latin1 keeps one character per byte.
+                fileName = Encoding.UTF8.GetString(binaryReader.ReadBytes(fileNameLength));
+                extraField = Encoding.Latin1.GetString(binaryReader.ReadBytes(extraFieldLength));
                 // compressedSize above int.MaxValue becomes negative after the cast, and ReadBytes
                 // throws.
                 data = binaryReader.ReadBytes((int)compressedSize);
