@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using Pak.Bsp.Pak;
 namespace Pak.Bsp {
     /// <summary>
@@ -25,12 +26,13 @@ namespace Pak.Bsp {
         }
 
         private void Load(string path) {
-            // The stream is closed only on the success path; an exception in the header read
-            // leaves it open.
             FileStream fileStream = new FileStream(path, FileMode.Open, FileAccess.Read);
             BinaryReader binaryReader = new BinaryReader(fileStream);
-            LoadHeader(binaryReader);
-            binaryReader.Close();
+            try {
+                LoadHeader(binaryReader);
+            } finally {
+                binaryReader.Close();
+            }
             // Must run after the header is read, because the archive section is located through
             // the lump table.
             LoadPakFile();
@@ -108,7 +110,8 @@ namespace Pak.Bsp {
                 length = binaryReader.ReadInt32();
                 version = binaryReader.ReadInt32();
                 code = new char[4];
-                code = binaryReader.ReadChars(4);
+                // The code may hold binary data, so its 4 bytes are read as one character each.
+                code = Encoding.Latin1.GetChars(binaryReader.ReadBytes(4));
             }
             public int Version {
                 get { return version; }
