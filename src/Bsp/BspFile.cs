@@ -51,8 +51,7 @@ namespace Pak.Bsp {
             binaryReader.BaseStream.Position = offset;
             byte[] data = binaryReader.ReadBytes(length);
             binaryReader.Close();
-            MemoryStream memoryStream = new MemoryStream(data);
-            return memoryStream;
+            return new MemoryStream(data);
         }
         private void LoadHeader(BinaryReader binaryReader) {
             header = new BspHeader(binaryReader);
@@ -73,8 +72,6 @@ namespace Pak.Bsp {
             private readonly int revision;
             private readonly int version;
             internal BspHeader(BinaryReader binaryReader) {
-                id = new char[4];
-                // ReadChars replaces the array allocated on the line above.
                 id = binaryReader.ReadChars(4);
                 version = binaryReader.ReadInt32();
                 lumps = new BspLumpHeader[64];
@@ -109,7 +106,6 @@ namespace Pak.Bsp {
                 offset = binaryReader.ReadInt32();
                 length = binaryReader.ReadInt32();
                 version = binaryReader.ReadInt32();
-                code = new char[4];
                 // The code may hold binary data, so its 4 bytes are read as one character each.
                 code = Encoding.Latin1.GetChars(binaryReader.ReadBytes(4));
             }
