@@ -23,7 +23,6 @@ namespace Pak.Bsp.Pak {
             // folder's name from passing the prefix check below.
             if (!baseDirectory.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal)) baseDirectory += Path.DirectorySeparatorChar;
             foreach (PakLocalFileHeader header in headers) {
-                path = Path.GetDirectoryName(header.FileName);
                 extension = Path.GetExtension(header.FileName);
                 // Only these extensions are written; every other entry is skipped. The comparison
                 // is case-sensitive.
@@ -65,10 +64,7 @@ namespace Pak.Bsp.Pak {
             private ushort flags;
             private ushort lastModifiedDate;
             private ushort lastModifiedTime;
-            /// <summary>
-            /// The field initializer is always overwritten by the value read from the stream.
-            /// </summary>
-            private uint signature = 67324752;
+            private uint signature;
             private uint uncompressedSize;
             private ushort versionNeededToExtract;
             public PakLocalFileHeader(BinaryReader binaryReader) {
