@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using Pak.Bsp;
 namespace Pak.Tests {
     /// <summary>
     /// Writes a small map file for the tests: the 1036-byte header, then the entities lump and the
@@ -17,10 +18,10 @@ namespace Pak.Tests {
                 for (int index = 0; index < 64; index++) {
                     int offset = 0;
                     int length = 0;
-                    if (index == 0) {
+                    if (index == (int)BspLumps.Entities) {
                         offset = HeaderLength;
                         length = entities.Length;
-                    } else if (index == 40) {
+                    } else if (index == (int)BspLumps.Pak) {
                         offset = HeaderLength + entities.Length;
                         length = pak.Length;
                     }
